@@ -144,8 +144,10 @@ namespace APMMgr
         public bool DoCopyImage2ImageList(ContextMenuStrip pMenuStrip)
         {
             bool result = true;
+            this.m_bBusy = true;
             this.CallRecursive(pMenuStrip);
             this.m_bUpdateThreadRun = false;
+            this.m_bBusy = false;
             return result;
         }
 

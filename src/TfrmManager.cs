@@ -420,6 +420,7 @@ namespace APMMgr
             this.tvJobs.MouseUp += new MouseEventHandler(this.tvJobs_MouseUp);
             this.tvJobs.DragDrop += new DragEventHandler(this.tvJobs_DragDrop);
             this.tvJobs.AfterSelect += new TreeViewEventHandler(this.tvJobs_AfterSelect);
+            this.tvJobs.BeforeSelect += new TreeViewCancelEventHandler(this.tvJobs_BeforeSelect);
             this.tvJobs.MouseMove += new MouseEventHandler(this.tvJobs_MouseMove);
             this.tvJobs.MouseDown += new MouseEventHandler(this.tvJobs_MouseDown);
             this.tvJobs.KeyDown += new KeyEventHandler(this.tvJobs_KeyDown);
@@ -1266,6 +1267,7 @@ namespace APMMgr
             }
             if (!e.Cancel)
             {
+                tmrClose.Stop();
                 m_bNotifyCloseThread = true;
                 if (backgroundWorker.IsBusy)
                 {
@@ -1306,6 +1308,7 @@ namespace APMMgr
         private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             m_bNotifyCloseThread = true;
+            m_bUpdateThreadRun = m_bUpdateThreadRun && m_bBusy;
         }
 
         private void tvJobs_MouseDown(object sender, MouseEventArgs e)

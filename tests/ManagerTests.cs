@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -14,10 +15,27 @@ namespace APMMgr.Tests
         private static readonly string g_sData = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "APMMgr");
         private static readonly string g_sStartMenu = Path.Combine(g_sData, "Start Menu");
 
+        private static readonly BlockingCollection<Action> g_aActions = new BlockingCollection<Action>();
+
+        static ManagerTests()
+        {
+            Thread thread = new Thread(() =>
+            {
+                foreach (Action action in g_aActions.GetConsumingEnumerable())
+                {
+                    action();
+                }
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
         private static void OnUI(Action action)
         {
             Exception error = null;
-            Thread thread = new Thread(() =>
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            g_aActions.Add(() =>
             {
                 try
                 {
@@ -27,10 +45,9 @@ namespace APMMgr.Tests
                 {
                     error = ex;
                 }
+                done.Set();
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+            done.Wait();
             if (error != null)
             {
                 throw new Exception("on the UI thread", error);
@@ -95,6 +112,104 @@ namespace APMMgr.Tests
                 Assert.Equal("Commands", frmManager.m_pOwnNode.Text);
                 frmManager.Close();
                 Assert.True(frmManager.IsDisposed);
+            });
+        }
+
+        private static string[] Texts(TreeNode pNode)
+        {
+            string[] result = new string[pNode.Nodes.Count];
+            for (int i = 0; i < result.Length; i++)
+            {
+                result[i] = pNode.Nodes[i].Text;
+            }
+            return result;
+        }
+
+        private static void WriteJobs(params string[] aLines)
+        {
+            File.WriteAllLines(Path.Combine(g_sData, "APMMgr.jobs"), aLines);
+        }
+
+        [Fact]
+        public void StartFillsTheTreeAndTheTrayMenuFromDiskAndTheJobsFile()
+        {
+            Clean();
+            Directory.CreateDirectory(Path.Combine(g_sStartMenu, "Tools"));
+            File.WriteAllText(Path.Combine(g_sStartMenu, "Editor.sh"), "");
+            File.WriteAllText(Path.Combine(g_sStartMenu, "Tools", "Shell"), "");
+            WriteJobs("4\tRoot shell\t/bin/sh", "5\tList\t/bin/ls");
+            OnUI(() =>
+            {
+                TfrmManager frmManager = Start();
+                Assert.Equal(new[] { "Lock", "Log off", "Shut down" }, Texts(frmManager.m_pOwnNode));
+                Assert.Equal(new[] { "Tools", "Editor" }, Texts(frmManager.m_pStartNode));
+                Assert.Equal(new[] { "Shell" }, Texts(frmManager.m_pStartNode.Nodes[0]));
+                Assert.Equal(new[] { "Root shell" }, Texts(frmManager.m_pAdminStartNode));
+                Assert.Equal(new[] { "List" }, Texts(frmManager.m_pFavoritesNode));
+                ToolStripItemCollection aItems = Get<ContextMenuStrip>(frmManager, "contextMenuStripType").Items;
+                Assert.Equal(4, aItems.Count);
+                ToolStripMenuItem pTools = (ToolStripMenuItem)((ToolStripMenuItem)aItems[1]).DropDownItems[0];
+                Assert.Same(frmManager.m_pStartNode.Nodes[0].Tag, pTools.Tag);
+                Assert.Same(frmManager.m_pStartNode.Nodes[0].Nodes[0].Tag, pTools.DropDownItems[0].Tag);
+                Assert.Same(frmManager.m_pFavoritesNode.Nodes[0].Tag, ((ToolStripMenuItem)aItems[3]).DropDownItems[0].Tag);
+                Assert.NotNull(((ToolStripMenuItem)aItems[3]).DropDownItems[0].Image);
+                frmManager.Close();
+            });
+        }
+
+        [Fact]
+        public void RenamedFavouriteAndStartMenuEntrySurviveARestart()
+        {
+            Clean();
+            File.WriteAllText(Path.Combine(g_sStartMenu, "Old.sh"), "");
+            WriteJobs("5\tList\t/bin/ls");
+            OnUI(() =>
+            {
+                TfrmManager frmManager = Start();
+                TreeView tvJobs = Get<TreeView>(frmManager, "tvJobs");
+                foreach (TreeNode pNode in new[] { frmManager.m_pFavoritesNode.Nodes[0], frmManager.m_pStartNode.Nodes[0] })
+                {
+                    tvJobs.SelectedNode = pNode;
+                    Raise(tvJobs, "OnAfterLabelEdit", new NodeLabelEditEventArgs(pNode, "New " + pNode.Text));
+                }
+                frmManager.Close();
+                frmManager = Start();
+                Assert.Equal(new[] { "New List" }, Texts(frmManager.m_pFavoritesNode));
+                Assert.Equal(new[] { "New Old" }, Texts(frmManager.m_pStartNode));
+                Assert.True(File.Exists(Path.Combine(g_sStartMenu, "New Old.sh")));
+                frmManager.Close();
+            });
+        }
+
+        [Fact]
+        public void F5ShowsAFileAddedToTheStartMenu()
+        {
+            Clean();
+            OnUI(() =>
+            {
+                TfrmManager frmManager = Start();
+                File.WriteAllText(Path.Combine(g_sStartMenu, "Added"), "");
+                Raise(Get<TreeView>(frmManager, "tvJobs"), "OnKeyDown", new KeyEventArgs(Keys.F5));
+                Assert.Equal(new[] { "Added" }, Texts(frmManager.m_pStartNode));
+                frmManager.Close();
+            });
+        }
+
+        [Fact]
+        public void CloseSavesTheJobsAndTheWindowsPlaceForTheNextStart()
+        {
+            Clean();
+            WriteJobs("4\tRoot shell\t/bin/sh");
+            OnUI(() =>
+            {
+                TfrmManager frmManager = Start();
+                frmManager.Bounds = new System.Drawing.Rectangle(40, 50, 300, 400);
+                File.Delete(Path.Combine(g_sData, "APMMgr.jobs"));
+                frmManager.Close();
+                Assert.Equal(new[] { "4\tRoot shell\t/bin/sh" }, File.ReadAllLines(Path.Combine(g_sData, "APMMgr.jobs")));
+                frmManager = Start();
+                Assert.Equal(new System.Drawing.Rectangle(40, 50, 300, 400), frmManager.Bounds);
+                frmManager.Close();
             });
         }
     }
