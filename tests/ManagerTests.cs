@@ -212,5 +212,92 @@ namespace APMMgr.Tests
                 frmManager.Close();
             });
         }
+
+        private static string MakeProgram(string sFile)
+        {
+            File.WriteAllText(sFile, "#!/bin/sh\necho \"$@\" > \"$0.out\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x \"" + sFile + "\"").WaitForExit();
+            return sFile + ".out";
+        }
+
+        private static string WaitForOutput(string sOutFile)
+        {
+            Pump(() => File.Exists(sOutFile) && new FileInfo(sOutFile).Length != 0);
+            string result = File.ReadAllText(sOutFile).Trim();
+            File.Delete(sOutFile);
+            return result;
+        }
+
+        [Fact]
+        public void DoubleClickAndEnterInTheTreeStartTheSelectedEntry()
+        {
+            Clean();
+            string sOutFile = MakeProgram(Path.Combine(g_sStartMenu, "Tool"));
+            OnUI(() =>
+            {
+                TfrmManager frmManager = Start();
+                TreeView tvJobs = Get<TreeView>(frmManager, "tvJobs");
+                tvJobs.SelectedNode = frmManager.m_pStartNode.Nodes[0];
+                Raise(tvJobs, "OnDoubleClick", EventArgs.Empty);
+                Assert.Equal("", WaitForOutput(sOutFile));
+                Raise(tvJobs, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                Assert.Equal("", WaitForOutput(sOutFile));
+                frmManager.Close();
+            });
+        }
+
+        [Fact]
+        public void TypedTextFindsAJobAndExecuteRunsTheCommandWithItsArguments()
+        {
+            Clean();
+            string sOutFile = MakeProgram(Path.Combine(g_sStartMenu, "My Tool"));
+            OnUI(() =>
+            {
+                TfrmManager frmManager = Start();
+                TextBox textExecute = Get<TextBox>(frmManager, "textExecute");
+                Button btnExecute = Get<Button>(frmManager, "btnExecute");
+                textExecute.Text = "my t";
+                Assert.Same(frmManager.m_pStartNode.Nodes[0], Get<TreeView>(frmManager, "tvJobs").SelectedNode);
+                textExecute.Text = Path.Combine(g_sStartMenu, "My Tool") + " one two";
+                Raise(btnExecute, "OnClick", EventArgs.Empty);
+                Assert.Equal("one two", WaitForOutput(sOutFile));
+                textExecute.Text = "";
+                Assert.False(btnExecute.Enabled);
+                Raise(textExecute, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                frmManager.Close();
+            });
+        }
+
+        [Fact]
+        public void LockReachesTheSessionAndStartsNoProgram()
+        {
+            Clean();
+            StringWriter pOut = new StringWriter();
+            TextWriter pConsole = Console.Out;
+            Console.SetOut(pOut);
+            OnUI(() =>
+            {
+                TfrmManager frmManager = Start();
+                TreeView tvJobs = Get<TreeView>(frmManager, "tvJobs");
+                tvJobs.SelectedNode = frmManager.m_pOwnNode.Nodes[0];
+                Raise(tvJobs, "OnDoubleClick", EventArgs.Empty);
+                frmManager.Close();
+            });
+            Console.SetOut(pConsole);
+            Assert.Contains("workstation would be locked", pOut.ToString());
+        }
+
+        [Fact]
+        public void MainWithOneArgumentRunsTheCommandWithoutAWindow()
+        {
+            Clean();
+            string sOutFile = MakeProgram(Path.Combine(g_sStartMenu, "Tool"));
+            OnUI(() =>
+            {
+                Assert.Equal(0, Program.Main(new[] { "\"" + Path.Combine(g_sStartMenu, "Tool") + "\" a b" }));
+                Assert.Empty(Application.OpenForms);
+                Assert.Equal("a b", WaitForOutput(sOutFile));
+            });
+        }
     }
 }
