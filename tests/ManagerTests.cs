@@ -299,5 +299,90 @@ namespace APMMgr.Tests
                 Assert.Equal("a b", WaitForOutput(sOutFile));
             });
         }
+
+        private static void Drop(TfrmManager frmManager, TreeNode pNode, params string[] aFiles)
+        {
+            TreeView tvJobs = Get<TreeView>(frmManager, "tvJobs");
+            tvJobs.SelectedNode = pNode;
+            Raise(tvJobs, "OnDragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, aFiles), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+        }
+
+        [Fact]
+        public void FilesDroppedOnFavouritesAreKeptAsFavourites()
+        {
+            Clean();
+            OnUI(() =>
+            {
+                TfrmManager frmManager = Start();
+                Drop(frmManager, frmManager.m_pFavoritesNode, "/bin/ls", "/bin/date");
+                Assert.Equal(new[] { "ls", "date" }, Texts(frmManager.m_pFavoritesNode));
+                frmManager.Close();
+                frmManager = Start();
+                Assert.Equal(new[] { "ls", "date" }, Texts(frmManager.m_pFavoritesNode));
+                frmManager.Close();
+            });
+        }
+
+        [Fact]
+        public void AFileDroppedOnAStartMenuFolderBecomesALinkThatStartsIt()
+        {
+            Clean();
+            Directory.CreateDirectory(Path.Combine(g_sStartMenu, "Tools"));
+            string sProgram = Path.Combine(g_sData, "tool.sh");
+            string sOutFile = MakeProgram(sProgram);
+            OnUI(() =>
+            {
+                TfrmManager frmManager = Start();
+                Drop(frmManager, frmManager.m_pStartNode.Nodes[0], sProgram);
+                Assert.Equal(new[] { "tool" }, Texts(frmManager.m_pStartNode.Nodes[0]));
+                frmManager.Close();
+            });
+            System.Diagnostics.Process.Start(Path.Combine(g_sStartMenu, "Tools", "tool"), "x");
+            Assert.Equal("x", WaitForOutput(sOutFile));
+        }
+
+        [Fact]
+        public void DeleteRemovesAFavouriteAndAStartMenuEntry()
+        {
+            Clean();
+            File.WriteAllText(Path.Combine(g_sStartMenu, "Entry"), "");
+            WriteJobs("5\tList\t/bin/ls");
+            OnUI(() =>
+            {
+                TfrmManager frmManager = Start();
+                TreeView tvJobs = Get<TreeView>(frmManager, "tvJobs");
+                foreach (TreeNode pNode in new[] { frmManager.m_pFavoritesNode.Nodes[0], frmManager.m_pStartNode.Nodes[0] })
+                {
+                    tvJobs.SelectedNode = pNode;
+                    Raise(tvJobs, "OnKeyDown", new KeyEventArgs(Keys.Delete));
+                }
+                frmManager.Close();
+                frmManager = Start();
+                Assert.Empty(Texts(frmManager.m_pFavoritesNode));
+                Assert.Empty(Texts(frmManager.m_pStartNode));
+                frmManager.Close();
+            });
+            Assert.False(File.Exists(Path.Combine(g_sStartMenu, "Entry")));
+        }
+
+        [Fact]
+        public void DesktopLinksStartTheJobDirectlyAndThroughAPMMgr()
+        {
+            Clean();
+            string sOutFile = MakeProgram(Path.Combine(g_sStartMenu, "Tool"));
+            string sDesktop = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
+            OnUI(() =>
+            {
+                TfrmManager frmManager = Start();
+                Get<TreeView>(frmManager, "tvJobs").SelectedNode = frmManager.m_pStartNode.Nodes[0];
+                Raise(Get<ToolStripButton>(frmManager, "toolStripButtonDesktopLink"), "OnClick", EventArgs.Empty);
+                Raise(Get<ToolStripButton>(frmManager, "toolStripButtonDesktopLinkUAC"), "OnClick", EventArgs.Empty);
+                frmManager.Close();
+            });
+            System.Diagnostics.Process.Start(Path.Combine(sDesktop, "Tool"), "plain");
+            Assert.Equal("plain", WaitForOutput(sOutFile));
+            System.Diagnostics.Process.Start(Path.Combine(sDesktop, "Tool (UAC)"));
+            Assert.Equal("", WaitForOutput(sOutFile));
+        }
     }
 }
