@@ -1463,8 +1463,9 @@ namespace APMMgr
 
         private void btnMinimize_Click(object sender, EventArgs e)
         {
-            WindowState = FormWindowState.Minimized;
+            ShowInTaskbar = false;
             Hide();
+            WindowState = FormWindowState.Minimized;
         }
 
         private void btnMaximize_Click(object sender, EventArgs e)

@@ -384,5 +384,82 @@ namespace APMMgr.Tests
             System.Diagnostics.Process.Start(Path.Combine(sDesktop, "Tool (UAC)"));
             Assert.Equal("", WaitForOutput(sOutFile));
         }
+
+        private static void Click(TfrmManager frmManager, string sItem)
+        {
+            Raise(Get<ToolStripItem>(frmManager, sItem), "OnClick", EventArgs.Empty);
+        }
+
+        [Fact]
+        public unsafe void ServiceStartThenStopSwitchesTheService()
+        {
+            Clean();
+            OnUI(() =>
+            {
+                TfrmManager frmManager = Start();
+                *(sbyte*)((nint)frmManager.m_pAPMManager + 4311) = 1;
+                Click(frmManager, "toolStripButtonServiceStart");
+                Assert.True(Module1.IsServiceRunning(frmManager.m_pLSOwner));
+                Click(frmManager, "toolStripButtonServiceStop");
+                Assert.False(Module1.IsServiceRunning(frmManager.m_pLSOwner));
+                frmManager.Close();
+            });
+        }
+
+        [Fact]
+        public void AutostartSwitchesTheRunValueAndItsCheckMark()
+        {
+            Clean();
+            string sRunKey = "HKEY_CURRENT_USER\\Software\\Microsoft\\Windows\\CurrentVersion\\Run";
+            OnUI(() =>
+            {
+                TfrmManager frmManager = Start();
+                ToolStripMenuItem pItem = Get<ToolStripMenuItem>(frmManager, "toolStripMenuItemAutostart");
+                Click(frmManager, "toolStripMenuItemAutostart");
+                Assert.True(pItem.Checked);
+                Assert.Contains("APMMgr.exe", (string)Registry.GetValue(sRunKey, "APMMgr", null));
+                frmManager.Close();
+                frmManager = Start();
+                pItem = Get<ToolStripMenuItem>(frmManager, "toolStripMenuItemAutostart");
+                Assert.True(pItem.Checked);
+                Click(frmManager, "toolStripMenuItemAutostart");
+                Assert.False(pItem.Checked);
+                Assert.Null(Registry.GetValue(sRunKey, "APMMgr", null));
+                frmManager.Close();
+            });
+        }
+
+        [Fact]
+        public unsafe void RegistrationIsRefusedAndTheRegisterButtonStays()
+        {
+            Clean();
+            OnUI(() =>
+            {
+                TfrmManager frmManager = Start();
+                Click(frmManager, "btnReg");
+                Assert.True(Get<ToolStripButton>(frmManager, "btnReg").Visible);
+                Assert.False(Module1.XLS_IsRegOK(frmManager.m_pLSOwner, frmManager.m_pProductID, true));
+                frmManager.Close();
+            });
+        }
+
+        [Fact]
+        public void HelpAndPrivacyHandTheirOwnLinksToTheOpener()
+        {
+            Clean();
+            string sOpener = Path.Combine(g_sData, "bin", "xdg-open");
+            Directory.CreateDirectory(Path.GetDirectoryName(sOpener));
+            string sOutFile = MakeProgram(sOpener);
+            Environment.SetEnvironmentVariable("PATH", Path.GetDirectoryName(sOpener) + ":" + Environment.GetEnvironmentVariable("PATH"));
+            OnUI(() =>
+            {
+                TfrmManager frmManager = Start();
+                Click(frmManager, "tbbtnHelp");
+                Assert.Equal("https://apmmgr.example/help", WaitForOutput(sOutFile));
+                Click(frmManager, "tbbtnDSGVO");
+                Assert.Equal("https://apmmgr.example/privacy", WaitForOutput(sOutFile));
+                frmManager.Close();
+            });
+        }
     }
 }
