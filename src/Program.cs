@@ -15,7 +15,6 @@ namespace APMMgr
             result.m_pProductID = (sbyte*)(void*)Marshal.StringToHGlobalAnsi("APMMgr");
             *(sbyte*)((nint)result.m_pAPMManager + 4311) = Module1.IsUserAnAdmin() ? (sbyte)1 : (sbyte)0;
             *(sbyte*)((nint)result.m_pAPMManager + 4648 + 694) = 1;
-            Module1.g_bAppRun = true;
             result.LSInitializeComponent();
             return result;
         }

@@ -21,7 +21,6 @@ namespace APMMgr
             object pWindowRect = Registry.GetValue(Module1.APM_REG_KEY, "WindowRect", null);
             if (pWindowRect != null)
             {
-                this.StartPosition = FormStartPosition.Manual;
                 this.Bounds = (Rectangle)new RectangleConverter().ConvertFromInvariantString((string)pWindowRect);
             }
             this.toolStripMenuItemAutostart.Checked = Registry.GetValue(APM_RUN_KEY, "APMMgr", null) != null;

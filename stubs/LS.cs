@@ -189,7 +189,7 @@ namespace APMMgr
 
         private static string LSFolderStamp(string sFolder)
         {
-            return string.Join("|", Directory.GetFileSystemEntries(sFolder, "*", SearchOption.AllDirectories).Select(s => s + File.GetLastWriteTimeUtc(s).Ticks));
+            return Directory.Exists(sFolder) ? string.Join("|", Directory.GetFileSystemEntries(sFolder, "*", SearchOption.AllDirectories).Select(s => s + File.GetLastWriteTimeUtc(s).Ticks)) : "";
         }
 
         public static bool StartLSNotifyThread(TLSOwner* pLSOwner, uint* pdwThreadId, string sWatchFolder)
