@@ -62,7 +62,8 @@ namespace APMMgr
                 this.imageListJobs.Images.Add(pImage);
             }
             ToolStripMenuItem pOwn = this.AddJob(null, "Commands", "", 3u, true, 0);
-            ToolStripMenuItem pStart = this.AddJob(null, "Start menu", Module1.SHGetFolderPath(Environment.SpecialFolder.StartMenu), 1u, true, 2);
+            string sStartMenu = Module1.SHGetFolderPath(Environment.SpecialFolder.StartMenu);
+            ToolStripMenuItem pStart = this.AddJob(null, "Start menu", sStartMenu, 1u, true, 2);
             ToolStripMenuItem pAdminStart = this.AddJob(null, "Admin start", "", 4u, true, 6);
             ToolStripMenuItem pFavorites = this.AddJob(null, "Favourites", "", 5u, true, 7);
             ((TUACJob)pOwn.Tag).bValid = false;
@@ -70,7 +71,7 @@ namespace APMMgr
             this.AddJob(pOwn, "Lock", "lock", 3u, false, 3);
             this.AddJob(pOwn, "Log off", "logoff", 3u, false, 4);
             this.AddJob(pOwn, "Shut down", "shutdown", 3u, false, 5);
-            this.AddFolder(pStart, Module1.SHGetFolderPath(Environment.SpecialFolder.StartMenu));
+            this.AddFolder(pStart, sStartMenu);
             if (File.Exists(Module1.GetJobsFile()))
             {
                 foreach (string sLine in File.ReadAllLines(Module1.GetJobsFile()))
@@ -291,9 +292,9 @@ namespace APMMgr
 
         public unsafe bool DoRestartManager(bool bElevated)
         {
-            bool result = this.OnSaveJobs();
+            this.OnSaveJobs();
             Module1.DoCloseLSNotifyThread(this.m_pLSOwner, (uint*)((nint)this.m_pAPMManager + 4312));
-            result = Module1.ShellExecute(bElevated ? "runas" : "open", Process.GetCurrentProcess().MainModule.FileName, "\"" + typeof(Program).Assembly.Location + "\"");
+            bool result = Module1.ShellExecute(bElevated ? "runas" : "open", Process.GetCurrentProcess().MainModule.FileName, "\"" + typeof(Program).Assembly.Location + "\"");
             base.Close();
             return result;
         }
