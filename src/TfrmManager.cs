@@ -902,11 +902,11 @@ namespace APMMgr
             if (flag)
             {
                 this.toolStripButtonServiceStart.Visible = false;
-                this.toolStripButtonServiceStop.Visible = false;
+                this.toolStripButtonServiceStop.Visible = true;
             }
             else
             {
-                this.toolStripButtonServiceStart.Visible = false;
+                this.toolStripButtonServiceStart.Visible = true;
                 this.toolStripButtonServiceStop.Visible = false;
                 if (!Module1.IsServiceInstalled(this.m_pLSOwner))
                 {
@@ -946,11 +946,11 @@ namespace APMMgr
                 if (flag)
                 {
                     this.toolStripButtonServiceStart.Visible = false;
-                    this.toolStripButtonServiceStop.Visible = false;
+                    this.toolStripButtonServiceStop.Visible = true;
                 }
                 else
                 {
-                    this.toolStripButtonServiceStart.Visible = false;
+                    this.toolStripButtonServiceStart.Visible = true;
                     this.toolStripButtonServiceStop.Visible = false;
                 }
             }

@@ -400,8 +400,12 @@ namespace APMMgr.Tests
                 *(sbyte*)((nint)frmManager.m_pAPMManager + 4311) = 1;
                 Click(frmManager, "toolStripButtonServiceStart");
                 Assert.True(Module1.IsServiceRunning(frmManager.m_pLSOwner));
+                Assert.False(Get<ToolStripItem>(frmManager, "toolStripButtonServiceStart").Available);
+                Assert.True(Get<ToolStripItem>(frmManager, "toolStripButtonServiceStop").Available);
                 Click(frmManager, "toolStripButtonServiceStop");
                 Assert.False(Module1.IsServiceRunning(frmManager.m_pLSOwner));
+                Assert.True(Get<ToolStripItem>(frmManager, "toolStripButtonServiceStart").Available);
+                Assert.False(Get<ToolStripItem>(frmManager, "toolStripButtonServiceStop").Available);
                 frmManager.Close();
             });
         }
