@@ -1372,17 +1372,17 @@ namespace APMMgr
 
         private void tvJobs_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyValue == 13)
+            if (e.KeyCode == Keys.Return)
             {
                 tvJobs_DoubleClick(sender, null);
                 e.Handled = true;
             }
-            else if (e.KeyValue == 27)
+            else if (e.KeyCode == Keys.Escape)
             {
                 OnCloseApp();
                 e.Handled = true;
             }
-            else if (e.KeyValue == 46)
+            else if (e.KeyCode == Keys.Delete)
             {
                 if (toolStripButtonRmvLink.Enabled)
                 {
@@ -1390,7 +1390,7 @@ namespace APMMgr
                 }
                 e.Handled = true;
             }
-            else if (e.KeyValue == 116)
+            else if (e.KeyCode == Keys.F5)
             {
                 if (tbbtnRunAsAdmin.Enabled)
                 {
