@@ -498,7 +498,7 @@ namespace APMMgr
             {
                 base.ShowInTaskbar = true;
             }
-            bool num = true;
+            bool result = true;
             base.WindowState = FormWindowState.Normal;
             if (this.m_pOwnNode != null && this.m_pStartNode != null && this.m_pAdminStartNode != null && this.m_pFavoritesNode != null)
             {
@@ -517,23 +517,23 @@ namespace APMMgr
             }
             if (base.WindowState == FormWindowState.Normal || base.WindowState == FormWindowState.Maximized)
             {
-                TLSOwner* ptr = ((nint)this.m_pLSUserConfig != (nint)0 && *(sbyte*)((nint)this.m_pLSUserConfig + 726) != 0) ? this.m_pLSOwner : null;
-                if (ptr != null)
+                TLSOwner* pGaugeOwner = ((nint)this.m_pLSUserConfig != (nint)0 && *(sbyte*)((nint)this.m_pLSUserConfig + 726) != 0) ? this.m_pLSOwner : null;
+                if (pGaugeOwner != null)
                 {
-                    this.m_hWndOldAltGauge = *(HWND__**)((nint)ptr + 36);
+                    this.m_hWndOldAltGauge = *(HWND__**)((nint)pGaugeOwner + 36);
                     IntPtr handle = this.Handle;
-                    *(HWND__**)((nint)ptr + 36) = (HWND__*)handle.ToPointer();
-                    *(HWND__**)((nint)ptr + 32) = *(HWND__**)((nint)ptr + 36);
+                    *(HWND__**)((nint)pGaugeOwner + 36) = (HWND__*)handle.ToPointer();
+                    *(HWND__**)((nint)pGaugeOwner + 32) = *(HWND__**)((nint)pGaugeOwner + 36);
                 }
-                TLSOwner* ptr2 = this.m_pLSOwner;
-                if (ptr2 != null)
+                TLSOwner* pLSOwner = this.m_pLSOwner;
+                if (pLSOwner != null)
                 {
-                    this.m_hWndParent = *(HWND__**)((nint)ptr2 + 28);
+                    this.m_hWndParent = *(HWND__**)((nint)pLSOwner + 28);
                     IntPtr handle2 = this.Handle;
-                    *(HWND__**)((nint)ptr2 + 28) = (HWND__*)handle2.ToPointer();
+                    *(HWND__**)((nint)pLSOwner + 28) = (HWND__*)handle2.ToPointer();
                 }
             }
-            return num;
+            return result;
         }
 
         public unsafe string LSSetTextWithLen(sbyte* pStr, int iMaxLen)
@@ -545,8 +545,8 @@ namespace APMMgr
                 if (ptr != (sbyte*)0)
                 {
                     Module1.strcpy(ptr, pStr);
-                    int num = (int)Module1.strlen(ptr);
-                    if (num > iMaxLen)
+                    int iLen = (int)Module1.strlen(ptr);
+                    if (iLen > iMaxLen)
                     {
                         *(sbyte*)((nint)ptr + iMaxLen) = 0;
                     }
@@ -569,8 +569,8 @@ namespace APMMgr
                 sbyte* ptr = (sbyte*)(void*)Marshal.StringToHGlobalAnsi(pStr);
                 if (ptr != (sbyte*)0)
                 {
-                    int num = (int)Module1.strlen(ptr);
-                    if (num > iMaxLen)
+                    int iLen = (int)Module1.strlen(ptr);
+                    if (iLen > iMaxLen)
                     {
                         *(sbyte*)((nint)ptr + iMaxLen) = 0;
                     }
@@ -611,14 +611,14 @@ namespace APMMgr
             if (treeNode != null && pText != (sbyte*)0 && *pText != 0)
             {
                 sbyte* ptr = (sbyte*)(void*)Marshal.StringToHGlobalAnsi(treeNode.Text);
-                bool flag = false;
+                bool bFound = false;
                 if (ptr != (sbyte*)0 && *ptr != 0 && Module1.CompareText(ptr, pText, 0, false, false))
                 {
-                    flag = true;
+                    bFound = true;
                 }
                 Marshal.FreeHGlobal((IntPtr)ptr);
                 ptr = null;
-                if (flag)
+                if (bFound)
                 {
                     result = treeNode;
                 }
@@ -629,11 +629,11 @@ namespace APMMgr
                     {
                         while (enumerator.MoveNext())
                         {
-                            TreeNode treeNode2 = (TreeNode)enumerator.Current;
-                            TreeNode treeNode3 = SetFindRecursive(treeNode2, pText, pbExist);
-                            if (treeNode3 != null)
+                            TreeNode childNode = (TreeNode)enumerator.Current;
+                            TreeNode foundNode = SetFindRecursive(childNode, pText, pbExist);
+                            if (foundNode != null)
                             {
-                                result = treeNode3;
+                                result = foundNode;
                                 break;
                             }
                         }
@@ -654,19 +654,19 @@ namespace APMMgr
         {
             TreeNode result = null;
             IEnumerator enumerator = null;
-            TreeNode treeNode = null;
-            TreeNode treeNode2 = null;
+            TreeNode foundNode = null;
+            TreeNode rootNode = null;
             try
             {
                 TreeNodeCollection nodes = treeView.Nodes;
                 enumerator = nodes.GetEnumerator();
                 while (enumerator.MoveNext())
                 {
-                    treeNode2 = (TreeNode)enumerator.Current;
-                    treeNode = SetFindRecursive(treeNode2, pText, pbExist);
-                    if (treeNode != null)
+                    rootNode = (TreeNode)enumerator.Current;
+                    foundNode = SetFindRecursive(rootNode, pText, pbExist);
+                    if (foundNode != null)
                     {
-                        result = treeNode;
+                        result = foundNode;
                         return result;
                     }
                 }
@@ -682,14 +682,14 @@ namespace APMMgr
             }
         }
 
-        public unsafe void SetRecursive(ToolStripMenuItem treeNode)
+        public unsafe void SetRecursive(ToolStripMenuItem menuItem)
         {
-            if (treeNode != null)
+            if (menuItem != null)
             {
-                TUACJob tUACJob = (TUACJob)treeNode.Tag;
+                TUACJob tUACJob = (TUACJob)menuItem.Tag;
                 if (tUACJob != null && !tUACJob.bDir && tUACJob.pNode != null)
                 {
-                    this.imageListJobs.Images.Add(treeNode.Image);
+                    this.imageListJobs.Images.Add(menuItem.Image);
                     tUACJob.pNode.ImageIndex = this.imageListJobs.Images.Count - 1;
                     tUACJob.pNode.SelectedImageIndex = tUACJob.pNode.ImageIndex;
                 }
@@ -697,7 +697,7 @@ namespace APMMgr
                 Application.DoEvents();
                 if (this.m_bUpdateThreadRun)
                 {
-                    IEnumerator enumerator = treeNode.DropDownItems.GetEnumerator();
+                    IEnumerator enumerator = menuItem.DropDownItems.GetEnumerator();
                     try
                     {
                         while (enumerator != null && enumerator.MoveNext())
@@ -716,18 +716,18 @@ namespace APMMgr
             }
         }
 
-        public void CallRecursive(ContextMenuStrip MenuStrip)
+        public void CallRecursive(ContextMenuStrip menuStrip)
         {
             IEnumerator enumerator = null;
-            ToolStripMenuItem treeNode = null;
+            ToolStripMenuItem menuItem = null;
             try
             {
-                ToolStripItemCollection items = MenuStrip.Items;
+                ToolStripItemCollection items = menuStrip.Items;
                 enumerator = items.GetEnumerator();
                 while (this.m_bUpdateThreadRun && enumerator != null && enumerator.MoveNext())
                 {
-                    treeNode = (ToolStripMenuItem)enumerator.Current;
-                    SetRecursive(treeNode);
+                    menuItem = (ToolStripMenuItem)enumerator.Current;
+                    SetRecursive(menuItem);
                 }
             }
             finally
@@ -828,7 +828,7 @@ namespace APMMgr
         public unsafe bool OnClosedApp()
         {
             bool result = true;
-            uint num = 0;
+            uint dwWait = 0;
             this.m_bShutdownApp = true;
             this.btnClose.Enabled = false;
             this.btnMinimize.Enabled = this.btnClose.Enabled;
@@ -838,13 +838,13 @@ namespace APMMgr
             this.progressBar.Step = 10;
             this.progressBar.Value = 30;
             this.progressBar.Value = 60;
-            num = 20;
-            while (this.m_bWaitForTimer && num != 0)
+            dwWait = 20;
+            while (this.m_bWaitForTimer && dwWait != 0)
             {
                 Module1.Delay(100);
-                if (num > 0)
+                if (dwWait > 0)
                 {
-                    num--;
+                    dwWait--;
                 }
             }
             this.progressBar.Value = 70;
@@ -889,17 +889,17 @@ namespace APMMgr
 
         public unsafe bool OnServiceStartStop()
         {
-            bool flag = false;
+            bool bRunning = false;
             bool result = true;
-            uint num = 0;
+            uint dwWait = 0;
             this.toolStripButtonServiceStart.Enabled = false;
             this.toolStripButtonServiceStop.Enabled = false;
             this.progressBar.Maximum = 100;
             this.progressBar.Minimum = 0;
             this.progressBar.Step = 10;
             this.progressBar.Value = 30;
-            flag = Module1.IsServiceRunning(this.m_pLSOwner);
-            if (flag)
+            bRunning = Module1.IsServiceRunning(this.m_pLSOwner);
+            if (bRunning)
             {
                 this.toolStripButtonServiceStart.Visible = false;
                 this.toolStripButtonServiceStop.Visible = true;
@@ -913,23 +913,23 @@ namespace APMMgr
                     result = Module1.NotifyThread(*(int*)((nint)this.m_pAPMManager + 5400), false);
                     this.progressBar.Value = 50;
                     Module1.Delay(2000);
-                    flag = Module1.IsServiceRunning(this.m_pLSOwner);
+                    bRunning = Module1.IsServiceRunning(this.m_pLSOwner);
                 }
             }
             Module1.Delay(200);
             this.progressBar.Value = 60;
             if (*(sbyte*)((nint)this.m_pAPMManager + 4311) != 0)
             {
-                if (flag)
+                if (bRunning)
                 {
                     Module1.StopService(this.m_pLSOwner);
-                    num = 100;
-                    while (Module1.IsServiceRunning(this.m_pLSOwner) && num > 0)
+                    dwWait = 100;
+                    while (Module1.IsServiceRunning(this.m_pLSOwner) && dwWait > 0)
                     {
                         Module1.Delay(300);
-                        if (num > 0)
+                        if (dwWait > 0)
                         {
-                            num--;
+                            dwWait--;
                         }
                     }
                     Module1.Delay(500);
@@ -942,8 +942,8 @@ namespace APMMgr
                 this.progressBar.Value = 80;
                 Module1.Delay(2000);
                 this.progressBar.Value = this.progressBar.Maximum;
-                flag = Module1.IsServiceRunning(this.m_pLSOwner);
-                if (flag)
+                bRunning = Module1.IsServiceRunning(this.m_pLSOwner);
+                if (bRunning)
                 {
                     this.toolStripButtonServiceStart.Visible = false;
                     this.toolStripButtonServiceStop.Visible = true;
@@ -962,9 +962,9 @@ namespace APMMgr
         public unsafe bool OnTVJobsSelect()
         {
             TUACJob tUACJob = null;
-            bool flag;
+            bool bRemovable;
             bool result = true;
-            flag = true;
+            bRemovable = true;
             this.toolStripStart.Enabled = false;
             this.toolStripStart.Visible = this.toolStripStart.Enabled;
             this.toolStripButtonDesktopLink.Enabled = false;
@@ -994,7 +994,7 @@ namespace APMMgr
                     {
                         if (tUACJob.dwJobType == 4u || tUACJob.dwJobType == 5u)
                         {
-                            flag = !tUACJob.bDir;
+                            bRemovable = !tUACJob.bDir;
                         }
                         this.toolStripStart.Enabled = !tUACJob.bDir;
                         this.toolStripStart.Visible = this.toolStripStart.Enabled;
@@ -1004,7 +1004,7 @@ namespace APMMgr
                         this.toolStripButtonDesktopLink.Visible = this.toolStripButtonDesktopLink.Enabled;
                         this.toolStripButtonAddLink.Enabled = tUACJob.bDir;
                         this.toolStripButtonAddLink.Visible = this.toolStripButtonAddLink.Enabled;
-                        this.toolStripButtonRmvLink.Enabled = flag;
+                        this.toolStripButtonRmvLink.Enabled = bRemovable;
                         this.toolStripButtonRmvLink.Visible = this.toolStripButtonRmvLink.Enabled;
                         if (tUACJob != null && tUACJob.bValid && !this.m_bOnEditExecute)
                         {
@@ -1027,13 +1027,13 @@ namespace APMMgr
         public unsafe bool OnRenameJob(NodeLabelEditEventArgs e)
         {
             TUACJob tUACJob = null;
-            bool flag = false;
+            bool result = false;
             if (this.tvJobs.SelectedNode != null)
             {
                 tUACJob = (TUACJob)this.tvJobs.SelectedNode.Tag;
                 if (tUACJob != null && tUACJob.bValid)
                 {
-                    flag = true;
+                    result = true;
                     sbyte* ptr = (sbyte*)(void*)Marshal.StringToHGlobalAnsi(e.Label);
                     if (ptr != (sbyte*)0)
                     {
@@ -1043,7 +1043,7 @@ namespace APMMgr
                     ptr = null;
                 }
             }
-            return flag;
+            return result;
         }
         public void btnJobs_Click(object sender, EventArgs e)
         {
