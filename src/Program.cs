@@ -12,7 +12,7 @@ namespace APMMgr
             result.m_pAPMManager = (TAPMManager*)Module1.AllocMemory((uint)sizeof(TAPMManager));
             result.m_pLSOwner = (TLSOwner*)Module1.AllocMemory((uint)sizeof(TLSOwner));
             result.m_pLSUserConfig = (TLSUserConfig*)Module1.AllocMemory((uint)sizeof(TLSUserConfig));
-            result.m_pProductID = (sbyte*)(void*)Marshal.StringToHGlobalAnsi("APMMgr");
+            result.m_pProductID = (sbyte*)Marshal.StringToHGlobalAnsi("APMMgr");
             *(sbyte*)((nint)result.m_pAPMManager + 4311) = Module1.IsUserAnAdmin() ? (sbyte)1 : (sbyte)0;
             *(sbyte*)((nint)result.m_pAPMManager + 4648 + 694) = 1;
             result.LSInitializeComponent();
@@ -25,7 +25,7 @@ namespace APMMgr
             int result = 0;
             if (args.Length == 1)
             {
-                sbyte* pCommand = (sbyte*)(void*)Marshal.StringToHGlobalAnsi(args[0]);
+                sbyte* pCommand = (sbyte*)Marshal.StringToHGlobalAnsi(args[0]);
                 result = Module1.Execute((TAPMManager*)Module1.AllocMemory((uint)sizeof(TAPMManager)), pCommand) ? 0 : 1;
                 Marshal.FreeHGlobal((IntPtr)pCommand);
             }

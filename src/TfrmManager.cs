@@ -517,20 +517,18 @@ namespace APMMgr
             }
             if (base.WindowState == FormWindowState.Normal || base.WindowState == FormWindowState.Maximized)
             {
-                TLSOwner* pGaugeOwner = ((nint)this.m_pLSUserConfig != (nint)0 && *(sbyte*)((nint)this.m_pLSUserConfig + 726) != 0) ? this.m_pLSOwner : null;
+                TLSOwner* pGaugeOwner = (this.m_pLSUserConfig != null && *(sbyte*)((nint)this.m_pLSUserConfig + 726) != 0) ? this.m_pLSOwner : null;
                 if (pGaugeOwner != null)
                 {
                     this.m_hWndOldAltGauge = *(HWND__**)((nint)pGaugeOwner + 36);
-                    IntPtr handle = this.Handle;
-                    *(HWND__**)((nint)pGaugeOwner + 36) = (HWND__*)handle.ToPointer();
+                    *(HWND__**)((nint)pGaugeOwner + 36) = (HWND__*)this.Handle.ToPointer();
                     *(HWND__**)((nint)pGaugeOwner + 32) = *(HWND__**)((nint)pGaugeOwner + 36);
                 }
                 TLSOwner* pLSOwner = this.m_pLSOwner;
                 if (pLSOwner != null)
                 {
                     this.m_hWndParent = *(HWND__**)((nint)pLSOwner + 28);
-                    IntPtr handle2 = this.Handle;
-                    *(HWND__**)((nint)pLSOwner + 28) = (HWND__*)handle2.ToPointer();
+                    *(HWND__**)((nint)pLSOwner + 28) = (HWND__*)this.Handle.ToPointer();
                 }
             }
             return result;
@@ -539,10 +537,10 @@ namespace APMMgr
         public unsafe string LSSetTextWithLen(sbyte* pStr, int iMaxLen)
         {
             string result = null;
-            if (pStr != (sbyte*)0 && iMaxLen != 0)
+            if (pStr != null && iMaxLen != 0)
             {
                 sbyte* ptr = (sbyte*)Module1.AllocMemory(Module1.strlen(pStr) + 1);
-                if (ptr != (sbyte*)0)
+                if (ptr != null)
                 {
                     Module1.strcpy(ptr, pStr);
                     int iLen = (int)Module1.strlen(ptr);
@@ -550,12 +548,11 @@ namespace APMMgr
                     {
                         *(sbyte*)((nint)ptr + iMaxLen) = 0;
                     }
-                    result = new string((sbyte*)ptr);
+                    result = new string(ptr);
                     if (ptr != null)
                     {
                         Module1.FreeMemory(ptr);
                     }
-                    ptr = null;
                 }
             }
             return result;
@@ -564,20 +561,19 @@ namespace APMMgr
         public unsafe string LSSetTextWithLen(string pStr, int iMaxLen)
         {
             string result = null;
-            if (!(pStr == null) && iMaxLen != 0)
+            if (pStr != null && iMaxLen != 0)
             {
-                sbyte* ptr = (sbyte*)(void*)Marshal.StringToHGlobalAnsi(pStr);
-                if (ptr != (sbyte*)0)
+                sbyte* ptr = (sbyte*)Marshal.StringToHGlobalAnsi(pStr);
+                if (ptr != null)
                 {
                     int iLen = (int)Module1.strlen(ptr);
                     if (iLen > iMaxLen)
                     {
                         *(sbyte*)((nint)ptr + iMaxLen) = 0;
                     }
-                    result = new string((sbyte*)ptr);
+                    result = new string(ptr);
                 }
                 Marshal.FreeHGlobal((IntPtr)ptr);
-                ptr = null;
             }
             return result;
         }
@@ -608,16 +604,15 @@ namespace APMMgr
         public unsafe TreeNode SetFindRecursive(TreeNode treeNode, sbyte* pText, bool* pbExist)
         {
             TreeNode result = null;
-            if (treeNode != null && pText != (sbyte*)0 && *pText != 0)
+            if (treeNode != null && pText != null && *pText != 0)
             {
-                sbyte* ptr = (sbyte*)(void*)Marshal.StringToHGlobalAnsi(treeNode.Text);
+                sbyte* ptr = (sbyte*)Marshal.StringToHGlobalAnsi(treeNode.Text);
                 bool bFound = false;
-                if (ptr != (sbyte*)0 && *ptr != 0 && Module1.CompareText(ptr, pText, 0, false, false))
+                if (ptr != null && *ptr != 0 && Module1.CompareText(ptr, pText, 0, false, false))
                 {
                     bFound = true;
                 }
                 Marshal.FreeHGlobal((IntPtr)ptr);
-                ptr = null;
                 if (bFound)
                 {
                     result = treeNode;
@@ -658,8 +653,7 @@ namespace APMMgr
             TreeNode rootNode = null;
             try
             {
-                TreeNodeCollection nodes = treeView.Nodes;
-                enumerator = nodes.GetEnumerator();
+                enumerator = treeView.Nodes.GetEnumerator();
                 while (enumerator.MoveNext())
                 {
                     rootNode = (TreeNode)enumerator.Current;
@@ -722,8 +716,7 @@ namespace APMMgr
             ToolStripMenuItem menuItem = null;
             try
             {
-                ToolStripItemCollection items = menuStrip.Items;
-                enumerator = items.GetEnumerator();
+                enumerator = menuStrip.Items.GetEnumerator();
                 while (this.m_bUpdateThreadRun && enumerator != null && enumerator.MoveNext())
                 {
                     menuItem = (ToolStripMenuItem)enumerator.Current;
@@ -759,7 +752,7 @@ namespace APMMgr
             bool result = true;
             if ((*(uint*)((nint)this.m_pLSUserConfig + 72) & 1) != 0)
             {
-                result = Module1.OpenLink(this.m_pLSOwner, (sbyte*)0, true);
+                result = Module1.OpenLink(this.m_pLSOwner, null, true);
             }
             return result;
         }
@@ -787,7 +780,7 @@ namespace APMMgr
         public unsafe bool OnAbout()
         {
             bool result = true;
-            result = Module1.ShowAbout(this.m_pLSOwner, (sbyte*)0, Module1.XLS_GLOBAL_MANAGER(this.m_pLSOwner, false), false);
+            result = Module1.ShowAbout(this.m_pLSOwner, null, Module1.XLS_GLOBAL_MANAGER(this.m_pLSOwner, false), false);
             return result;
         }
 
@@ -1008,9 +1001,7 @@ namespace APMMgr
                         this.toolStripButtonRmvLink.Visible = this.toolStripButtonRmvLink.Enabled;
                         if (tUACJob != null && tUACJob.bValid && !this.m_bOnEditExecute)
                         {
-                            string text = new string(tUACJob.pLinkFile);
-                            this.textExecute.Text = text;
-                            text = null;
+                            this.textExecute.Text = new string(tUACJob.pLinkFile);
                         }
                     }
                 }
@@ -1034,13 +1025,12 @@ namespace APMMgr
                 if (tUACJob != null && tUACJob.bValid)
                 {
                     result = true;
-                    sbyte* ptr = (sbyte*)(void*)Marshal.StringToHGlobalAnsi(e.Label);
-                    if (ptr != (sbyte*)0)
+                    sbyte* ptr = (sbyte*)Marshal.StringToHGlobalAnsi(e.Label);
+                    if (ptr != null)
                     {
                         Module1.strcpy(tUACJob.pName, ptr);
                     }
                     Marshal.FreeHGlobal((IntPtr)ptr);
-                    ptr = null;
                 }
             }
             return result;
@@ -1188,8 +1178,8 @@ namespace APMMgr
 
         private unsafe void textExecute_TextChanged(object sender, EventArgs e)
         {
-            sbyte* ptr = (sbyte*)(void*)Marshal.StringToHGlobalAnsi(textExecute.Text);
-            if (ptr != (sbyte*)0 && *ptr != 0)
+            sbyte* ptr = (sbyte*)Marshal.StringToHGlobalAnsi(textExecute.Text);
+            if (ptr != null && *ptr != 0)
             {
                 btnExecute.Enabled = true;
                 m_bOnEditExecute = true;
@@ -1208,18 +1198,16 @@ namespace APMMgr
             {
                 Marshal.FreeHGlobal((IntPtr)ptr);
             }
-            ptr = null;
         }
 
         private unsafe void btnExecute_Click(object sender, EventArgs e)
         {
-            sbyte* pCommand = (sbyte*)(void*)Marshal.StringToHGlobalAnsi(textExecute.Text);
+            sbyte* pCommand = (sbyte*)Marshal.StringToHGlobalAnsi(textExecute.Text);
             Module1.Execute(m_pAPMManager, pCommand);
             if (pCommand != null)
             {
                 Marshal.FreeHGlobal((IntPtr)pCommand);
             }
-            pCommand = null;
         }
 
         private void tvJobs_DragOver(object sender, DragEventArgs e)
@@ -1353,8 +1341,7 @@ namespace APMMgr
 
         private void textExecute_KeyDown(object sender, KeyEventArgs e)
         {
-            Keys keyCode = e.KeyCode;
-            if (keyCode == Keys.Return)
+            if (e.KeyCode == Keys.Return)
             {
                 btnExecute_Click(sender, null);
                 e.Handled = true;
@@ -1446,8 +1433,7 @@ namespace APMMgr
         {
             if (e != null && e.Button == MouseButtons.Left)
             {
-                Point locPoint = e.Location;
-                m_LocPoint = locPoint;
+                m_LocPoint = e.Location;
                 m_bLocPointValid = true;
             }
         }
@@ -1525,8 +1511,6 @@ namespace APMMgr
                 text = new string(Module1.XLS_TXT_BALLOONTIP_TEXT(m_pLSOwner));
                 notifyIcon.Visible = true;
                 notifyIcon.ShowBalloonTip(3000, title, text, ToolTipIcon.Info);
-                title = null;
-                text = null;
             }
         }
 
