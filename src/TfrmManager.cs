@@ -549,10 +549,7 @@ namespace APMMgr
                         *(sbyte*)((nint)ptr + iMaxLen) = 0;
                     }
                     result = new string(ptr);
-                    if (ptr != null)
-                    {
-                        Module1.FreeMemory(ptr);
-                    }
+                    Module1.FreeMemory(ptr);
                 }
             }
             return result;
@@ -835,10 +832,7 @@ namespace APMMgr
             while (this.m_bWaitForTimer && dwWait != 0)
             {
                 Module1.Delay(100);
-                if (dwWait > 0)
-                {
-                    dwWait--;
-                }
+                dwWait--;
             }
             this.progressBar.Value = 70;
             Module1.SaveJobs(this.m_pAPMManager, tvJobs);
@@ -920,10 +914,7 @@ namespace APMMgr
                     while (Module1.IsServiceRunning(this.m_pLSOwner) && dwWait > 0)
                     {
                         Module1.Delay(300);
-                        if (dwWait > 0)
-                        {
-                            dwWait--;
-                        }
+                        dwWait--;
                     }
                     Module1.Delay(500);
                 }
